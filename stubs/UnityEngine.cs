@@ -264,7 +264,7 @@ namespace UnityEngine
 		internal static readonly List<GameObject> pending = new List<GameObject> ();
 		private static readonly List<(MonoBehaviour owner, IEnumerator routine, float until)> routines = new List<(MonoBehaviour, IEnumerator, float)> ();
 		private static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)> ();
-		public static int frame;
+		private static int frame;
 
 		public static void Clear ()
 		{
