@@ -120,6 +120,8 @@ public class GameTests
 		Assert.Single (Live ("endExplosion"));
 		Assert.Single (GameObject.scene, g => g.name.StartsWith ("Bursts/") && g.activeSelf);
 		Assert.Single (GameObject.scene, g => g.name.StartsWith ("Claps/") && g.activeSelf);
+		// The camera climbs on: what it leaves a camera height behind goes.
+		Assert.All (GameManager.instance.obstacles, part => Assert.True (part.transform.position.y > Camera.main.transform.position.y - 11f));
 	}
 
 	[Fact]
@@ -139,7 +141,7 @@ public class GameTests
 			}
 		}
 		GameObject top = obstacles.Last ();
-		top.transform.position = Camera.main.transform.position + new Vector3 (0f, 11f, 0f);
+		top.transform.position = Camera.main.transform.position - new Vector3 (0f, 11f, 0f);
 		Frames (1);
 		Assert.True (top == null);
 		Assert.DoesNotContain (top, GameManager.instance.obstacles);

@@ -58,8 +58,7 @@ namespace TalroDor.BreakLiner
 			}
 
 			// PLACER LA LIGNE SUIVANTE
-			// A line starts when the last one ends below the top of the camera, so it stays within a
-			// camera height above the camera and DestroyWhenOutOfCamera keeps it.
+			// A line starts when the last one ends below the top of the camera.
 			Camera mainCamera = Camera.main;
 			if (lastPartPos.y < mainCamera.transform.position.y + mainCamera.orthographicSize) {
 				GameObject prefab = obstaclePrefabs [Random.Range (0, obstaclePrefabs.Length)];
