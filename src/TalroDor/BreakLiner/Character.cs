@@ -174,7 +174,7 @@ namespace TalroDor.BreakLiner
 		private void OnTriggerEnter2D (Collider2D other)
 		{
 			// TRAVERSER UN MUR = FIN DE PARTIE
-			if (other.CompareTag ("Wall") && speed > 0f) {
+			if (other.CompareTag (Consts.WALL_TAG) && speed > 0f) {
 				// The speed > 0 check means only the first wall contact ends the run.
 				killedByAWall = true;
 				speed = 0f;
@@ -201,13 +201,13 @@ namespace TalroDor.BreakLiner
 								if (part.transform.position.y - 0.11f < transform.position.y) {
 
 									// 1 SI ON A TOUCHE UN SEGMENT ROUGE -> FIN DE PARTIE
-									if (part.CompareTag ("RedPart")) {
+									if (part.CompareTag (Consts.PART_RED_TAG)) {
 										if (speed > 0f) {
 											SoundManager.instance.breakingSource.Play ();
 											speed = 0f;
 											GameManager.instance.GameOver ();
 										}
-									} else if (part.CompareTag ("OrangePart")) {
+									} else if (part.CompareTag (Consts.PART_ORANGE_TAG)) {
 										// SI ON A TOUCHE UN SEGMENT ORANGE
 										SoundManager.instance.breakingOrangeSource.Play ();
 										GameObject rightLeftExplosionPrefab;
@@ -227,7 +227,7 @@ namespace TalroDor.BreakLiner
 										// The coin total is written to PlayerPrefs on every orange
 										// break.
 										PlayerPrefs.SetInt (Consts.PLAYERPREFS_COINS, PlayerPrefs.GetInt (Consts.PLAYERPREFS_COINS) + 1);
-									} else if (part.CompareTag ("BlackPart")) {
+									} else if (part.CompareTag (Consts.PART_BLACK_TAG)) {
 										// SI ON A TOUCHER UN SEGMENT NOIR
 										SoundManager.instance.breakingSource.Play ();
 										speed += acceleration * Time.deltaTime;
@@ -237,7 +237,7 @@ namespace TalroDor.BreakLiner
 										Transform parentTransform = part.transform.parent;
 										for (int j = 0; j < parentTransform.childCount; j++) {
 											parentTransform.GetChild (j).GetComponent<SpriteRenderer> ().color = GameManager.instance.obstacleRedColor;
-											parentTransform.GetChild (j).tag = "RedPart";
+											parentTransform.GetChild (j).tag = Consts.PART_RED_TAG;
 										}
 										DoRightOrLeftTranslation ();
 									} else {
