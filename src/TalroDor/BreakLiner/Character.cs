@@ -94,7 +94,7 @@ namespace TalroDor.BreakLiner
 
 		public void InitPlayer ()
 		{
-			GameManager.instance.OnDoAction += new GameManager.DoActionEvent (DoAction);
+			GameManager.instance.OnDoAction += DoAction;
 			speed = defaultSpeed;
 		}
 
@@ -102,7 +102,7 @@ namespace TalroDor.BreakLiner
 		{
 			// Unsubscribing first stops movement, input and collision checks while the death
 			// animation plays.
-			GameManager.instance.OnDoAction -= new GameManager.DoActionEvent (DoAction);
+			GameManager.instance.OnDoAction -= DoAction;
 			speed = 0f;
 
 			// The real sprite is hidden and a separate copy is animated, so the player transform
@@ -364,7 +364,7 @@ namespace TalroDor.BreakLiner
 
 		private void OnDestroy ()
 		{
-			GameManager.instance.OnDoAction -= new GameManager.DoActionEvent (DoAction);
+			GameManager.instance.OnDoAction -= DoAction;
 		}
 
 	}

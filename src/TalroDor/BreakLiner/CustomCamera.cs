@@ -14,7 +14,7 @@ namespace TalroDor.BreakLiner
 
 		public void InitCamera ()
 		{
-			GameManager.instance.OnDoAction += new GameManager.DoActionEvent (DoAction);
+			GameManager.instance.OnDoAction += DoAction;
 		}
 
 		// MONTER LA CAMERA AVEC LA PERSONNE

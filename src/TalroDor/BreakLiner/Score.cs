@@ -16,7 +16,7 @@ namespace TalroDor.BreakLiner
 		public void Init (GameObject target, int score)
 		{
 			myTarget = target;
-			scoreTxt.text = string.Empty + score;
+			scoreTxt.text = score.ToString ();
 		}
 
 		/// <summary>
