@@ -33,8 +33,6 @@ namespace TalroDor.BreakLiner
 		void Update ()
 		{
 			// If the object has gone beyond the bottom of the camera, destroy it out of existence
-			Vector2 test = Camera.main.WorldToScreenPoint (transform.position);
-
 			// The object is destroyed once it is more than a full camera height below the camera
 			// centre.
 			if (transform.position.y < Camera.main.transform.position.y - cameraHeight) {
