@@ -210,15 +210,15 @@ namespace TalroDor.BreakLiner
 									} else if (part.CompareTag (Consts.PART_ORANGE_TAG)) {
 										// SI ON A TOUCHE UN SEGMENT ORANGE
 										SoundManager.instance.breakingOrangeSource.Play ();
-										GameObject rightLeftExplosionPrefab;
+										GameObject explosion;
 										if (isRight) {
-											rightLeftExplosionPrefab = Instantiate (rightExplosionPrefab);
+											explosion = Instantiate (rightExplosionPrefab);
 										} else {
-											rightLeftExplosionPrefab = Instantiate (leftExplosionPrefab);
+											explosion = Instantiate (leftExplosionPrefab);
 										}
-										rightLeftExplosionPrefab.transform.position = transform.position;
-										rightLeftExplosionPrefab.GetComponentInChildren<ParticleSystem> ().startColor = part.GetComponent<SpriteRenderer> ().color;
-										GameManager.instance.AddScore (rightLeftExplosionPrefab);
+										explosion.transform.position = transform.position;
+										explosion.GetComponentInChildren<ParticleSystem> ().startColor = part.GetComponent<SpriteRenderer> ().color;
+										GameManager.instance.AddScore (explosion);
 										GameManager.instance.obstacles.Remove (part);
 										Destroy (part);
 										// The gain is scaled by frame time: 0.005 at 1/60 s adds
@@ -243,15 +243,15 @@ namespace TalroDor.BreakLiner
 									} else {
 										// SEGMENT BLANC
 										SoundManager.instance.breakingSource.Play ();
-										GameObject rightLeftExplosionPrefab;
+										GameObject explosion;
 										if (isRight) {
-											rightLeftExplosionPrefab = Instantiate (rightExplosionPrefab);
+											explosion = Instantiate (rightExplosionPrefab);
 										} else {
-											rightLeftExplosionPrefab = Instantiate (leftExplosionPrefab);
+											explosion = Instantiate (leftExplosionPrefab);
 										}
-										rightLeftExplosionPrefab.transform.position = transform.position;
-										rightLeftExplosionPrefab.GetComponentInChildren<ParticleSystem> ().startColor = part.GetComponent<SpriteRenderer> ().color;
-										GameManager.instance.AddScore (rightLeftExplosionPrefab);
+										explosion.transform.position = transform.position;
+										explosion.GetComponentInChildren<ParticleSystem> ().startColor = part.GetComponent<SpriteRenderer> ().color;
+										GameManager.instance.AddScore (explosion);
 										GameManager.instance.obstacles.Remove (part);
 										Destroy (part);
 										speed += acceleration * Time.deltaTime;
